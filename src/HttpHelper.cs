@@ -23,9 +23,7 @@ namespace SOLNEDEX
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
             request.Method = "POST";
             request.ContentType = "multipart/form-data";
-            // The length is counted in UTF-8 but the body is written in gb2312, so the two agree
-            // only when postDataStr is plain ASCII.
-            request.ContentLength = Encoding.UTF8.GetByteCount(postDataStr);
+            request.ContentLength = Encoding.GetEncoding("gb2312").GetByteCount(postDataStr);
 
             Stream myRequestStream = request.GetRequestStream();
             StreamWriter myStreamWriter = new StreamWriter(myRequestStream, Encoding.GetEncoding("gb2312"));
