@@ -122,7 +122,7 @@ namespace SOLNEDEX
         /// <summary>
         /// 用户已存在
         /// </summary>
-        public const int UserAlreadyExist = 51004;
+        public const int UserAlreadyExist = 51005;
 
         /// <summary>
         /// 系统错误或服务异常
