@@ -42,8 +42,8 @@ namespace SOLNEDEX
         }
 
         /// <summary>
-        /// Returns Success once the parameters are present, even if the service fails or the serial
-        /// writes fail.
+        /// Returns Success once the parameters are present, even if the service fails, and SystemError
+        /// when a frame can't be written to the line.
         /// </summary>
         public int CYDAREL_MoveCar(string expNo, string sectionCode, string expCompanyCode)
         {
@@ -55,7 +55,14 @@ namespace SOLNEDEX
             // An exit of 0 stands for no answer or a failed lookup, and sends the parcel to the
             // configured error exit instead.
             sNo = sNo == 0 ? errorPort : sNo;
-            opt_Car_Actor(sNo);
+            try
+            {
+                opt_Car_Actor(sNo);
+            }
+            catch
+            {
+                return ResultCodeConst.SystemError;
+            }
             return ResultCodeConst.Success;
         }
         #endregion
@@ -199,6 +206,8 @@ namespace SOLNEDEX
             }
             catch
             {
+                // A line that is closed or gone reaches CYDAREL_MoveCar, which returns SystemError.
+                throw;
             }
         }
 

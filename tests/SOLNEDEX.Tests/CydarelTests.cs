@@ -102,6 +102,7 @@ namespace SOLNEDEX.Tests
             Assert.Equal("S3", request.Query["sectionCode"]);
             Assert.Equal("C7", request.Query["expCompanyCode"]);
             Assert.Equal("D01", request.Query["deviceCode"]);
+            Assert.Equal(ResultCodeConst.SystemError, new CYDAREL().CYDAREL_MoveCar("E101", "S3", "C7"));
         }
 
         [Fact]
