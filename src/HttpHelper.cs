@@ -22,7 +22,7 @@ namespace SOLNEDEX
             //创建POST请求
             HttpWebRequest request = (HttpWebRequest)WebRequest.Create(Url);
             request.Method = "POST";
-            request.ContentType = "multipart/form-data";
+            request.ContentType = "application/x-www-form-urlencoded;charset=gb2312";
             request.ContentLength = Encoding.GetEncoding("gb2312").GetByteCount(postDataStr);
 
             Stream myRequestStream = request.GetRequestStream();

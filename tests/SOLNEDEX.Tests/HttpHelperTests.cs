@@ -37,6 +37,7 @@ namespace SOLNEDEX.Tests
                 byte[] expected = Encoding.GetEncoding("gb2312").GetBytes("a=中文");
                 Assert.Equal(expected, server.Requests[0].Body);
                 Assert.Equal(expected.Length, server.Requests[0].ContentLength);
+                Assert.Equal("application/x-www-form-urlencoded;charset=gb2312", server.Requests[0].ContentType);
             }
         }
 
