@@ -51,6 +51,7 @@ namespace SOLNEDEX
             // This is a process-wide setting, so every request in the process is affected, not
             // just this one.
             ServicePointManager.DefaultConnectionLimit = int.MaxValue;//解除HTTP请求个数限制
+            HttpWebResponse response = null;
             try
             {
                 string uri = Url + (postDataStr == "" ? "" : "?") + postDataStr;
@@ -63,7 +64,7 @@ namespace SOLNEDEX
                 // instead of a result.
                 request.Timeout = 1000;
                 request.Proxy = null;//避免IE代理带来的缓慢问题
-                HttpWebResponse response = (HttpWebResponse)request.GetResponse();
+                response = (HttpWebResponse)request.GetResponse();
                 Stream myResponseStream = response.GetResponseStream();
                 StreamReader myStreamReader = new StreamReader(myResponseStream, Encoding.GetEncoding("utf-8"));
                 string retString = myStreamReader.ReadToEnd();
@@ -77,6 +78,10 @@ namespace SOLNEDEX
             {
                 // Timeouts, HTTP error statuses and unreachable hosts all end up here as an empty
                 // string.
+                if (response != null)
+                {
+                    response.Close();
+                }
                 return "";
             }
         }
