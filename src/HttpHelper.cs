@@ -99,10 +99,9 @@ namespace SOLNEDEX
             string toReturn = "";
             // Tick count in hex, so each call builds a fresh boundary string.
             string boundary = "----" + DateTime.Now.Ticks.ToString("x");
-            string itemBoundary = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=\"{0}\"; filename=\"{1}\"\r\nContent-Type: multipart/form-data\r\n\r\n";
             // Every part starts with CRLF plus the boundary; only the first part drops that
             // leading CRLF, so the body opens directly with "--boundary".
-            string file_itemBoundary = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
+            string formItemBoundary = "\r\n--" + boundary + "\r\nContent-Disposition: form-data; name=\"{0}\"\r\n\r\n{1}";
 
 
             //请求流 
@@ -111,18 +110,16 @@ namespace SOLNEDEX
             //文件 
             if (parameters != null && parameters.Count > 0)
             {
-                foreach (var key in parameters)
+                foreach (var parameter in parameters)
                 {
                     try
                     {
-                        string value = key.Value;
-                        string formdataTemplate = null;
-                        formdataTemplate = string.Format(file_itemBoundary, key.Key, key.Value);
+                        string formdataTemplate = string.Format(formItemBoundary, parameter.Key, parameter.Value);
                         // Substring(2) removes the two-character "\r\n" prefix, and only for the
                         // first part, while the stream is still empty.
-                        byte[] formitembytes1 = System.Text.Encoding.UTF8.GetBytes(postStream.Length == 0 ? formdataTemplate.Substring(2, formdataTemplate.Length - 2) : formdataTemplate);
+                        byte[] formItemBytes = System.Text.Encoding.UTF8.GetBytes(postStream.Length == 0 ? formdataTemplate.Substring(2, formdataTemplate.Length - 2) : formdataTemplate);
 
-                        postStream.Write(formitembytes1, 0, formitembytes1.Length);
+                        postStream.Write(formItemBytes, 0, formItemBytes.Length);
 
                     }
                     catch (Exception ex)
