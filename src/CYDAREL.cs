@@ -81,7 +81,7 @@ namespace SOLNEDEX
                 sNo = string.IsNullOrWhiteSpace(ApiRes) ? 0 : Convert.ToInt32(ApiRes);
                 return sNo;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 return sNo;
             }

@@ -31,7 +31,7 @@ namespace SOLNEDEX
                 // 获得应用程序的Configuration对象中所有设置的集合
                 destGetValue = MyConfiguration.AppSettings.Settings[key].Value;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
             }
 

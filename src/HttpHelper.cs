@@ -74,7 +74,7 @@ namespace SOLNEDEX
                 request.Abort();
                 return retString;
             }
-            catch (Exception ex)
+            catch (Exception)
             {
                 // Timeouts, HTTP error statuses and unreachable hosts all end up here as an empty
                 // string.
@@ -122,7 +122,7 @@ namespace SOLNEDEX
                         postStream.Write(formItemBytes, 0, formItemBytes.Length);
 
                     }
-                    catch (Exception ex)
+                    catch (Exception)
                     {
                     }
                 }
