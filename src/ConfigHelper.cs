@@ -11,7 +11,7 @@ namespace SOLNEDEX
     public class ConfigHelper
     {
         // 应用程序配置文件路径
-        private static string configPath = Assembly.GetExecutingAssembly().Location.ToString() + ".config";
+        private static string configPath = Assembly.GetExecutingAssembly().Location + ".config";
 
         // 获取Configuration对象
         private static Configuration MyConfiguration = ConfigurationManager.OpenMappedExeConfiguration(new ExeConfigurationFileMap { ExeConfigFilename = configPath }, ConfigurationUserLevel.None);
