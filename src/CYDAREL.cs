@@ -190,24 +190,17 @@ namespace SOLNEDEX
                 // A character that is not hex aborts the whole command, and nothing is written.
                 return;
             }
-            try
+            // Writes in blocks of 1000 bytes plus the remainder; 2500 bytes go out as 1000,
+            // 1000 and 500.
+            // A line that is closed or gone throws here, and CYDAREL_MoveCar returns SystemError.
+            int buffercount = buffer.Length / 1000;
+            for (int i = 0; i < buffercount; i++)
             {
-                // Writes in blocks of 1000 bytes plus the remainder; 2500 bytes go out as 1000,
-                // 1000 and 500.
-                int buffercount = buffer.Length / 1000;
-                for (int i = 0; i < buffercount; i++)
-                {
-                    ComPort.Write(buffer, i * 1000, 1000);
-                }
-                if (buffer.Length % 1000 != 0)
-                {
-                    ComPort.Write(buffer, buffercount * 1000, buffer.Length % 1000);
-                }
+                ComPort.Write(buffer, i * 1000, 1000);
             }
-            catch
+            if (buffer.Length % 1000 != 0)
             {
-                // A line that is closed or gone reaches CYDAREL_MoveCar, which returns SystemError.
-                throw;
+                ComPort.Write(buffer, buffercount * 1000, buffer.Length % 1000);
             }
         }
 
